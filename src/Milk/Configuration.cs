@@ -1,0 +1,8 @@
+namespace Milk
+{
+    public class Configuration
+    {
+        public string bootstrapUri;
+        public string blockchainKey;
+    }
+}
