@@ -62,6 +62,7 @@ public class CommandTests
     public void chainsDropsOnOneKey()
     {
         var first = JObject.Parse(run("--signature", "A", "-b", node, "-x", "chain")[1]);
+        run("--signature", "C", "-b", node, "-x", "other");
         var second = JObject.Parse(run("--signature", "B", "-b", node, "-x", "chain")[1]);
         Assert.Equal((string)first["hash"], (string)second["previousHash"]);
         Assert.Equal("B", (string)second["drop"]["content"]["signature"]);
