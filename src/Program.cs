@@ -19,22 +19,32 @@ namespace Command
         }
 
         /// <summary>
-        /// Set to 0 only after both JSON lines are printed; Main polls it every 100 ms before
-        /// exiting.
+        /// Set to 0 once both JSON lines are printed or the put has failed; Main polls it every
+        /// 100 ms before exiting.
         /// </summary>
         private static int working = 1;
         
         private static async Task Operation(DropContent content, Configuration configuration)
         {
-            var client = new Client(configuration, new Network());
-            var drop = new Drop();
-            drop.setContent(content, null);
-            var rb = await client.put(drop, configuration.blockchainKey);
-            
-            Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(drop));
-            Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(rb));
-
-            working = 0;
+            try
+            {
+                var client = new Client(configuration, new Network());
+                var drop = new Drop();
+                drop.setContent(content, null);
+                var rb = await client.put(drop, configuration.blockchainKey);
+                
+                Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(drop));
+                Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(rb));
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.Message);
+                Environment.ExitCode = 1;
+            }
+            finally
+            {
+                working = 0;
+            }
         }
 
         static void Main(string[] args)
@@ -116,7 +126,7 @@ namespace Command
                 }
 
                 // Operation is not awaited, so Main blocks on the working flag below until
-                // Operation reaches its last line.
+                // Operation has printed its result or its error.
                 Operation(content, configuration);
 
                 while (working == 1) {

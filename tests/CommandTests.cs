@@ -59,6 +59,13 @@ public class CommandTests
     }
 
     [Fact]
+    public void reportsFailedPut()
+    {
+        var lines = run("--signature", "A", "-b", "http://127.0.0.1:1", "-x", "k");
+        Assert.Contains("127.0.0.1:1", Assert.Single(lines));
+    }
+
+    [Fact]
     public void chainsDropsOnOneKey()
     {
         var first = JObject.Parse(run("--signature", "A", "-b", node, "-x", "chain")[1]);
