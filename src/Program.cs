@@ -31,10 +31,10 @@ namespace Command
                 var client = new Client(configuration, new Network());
                 var drop = new Drop();
                 drop.setContent(content, null);
-                var rb = await client.put(drop, configuration.blockchainKey);
+                var reply = await client.put(drop, configuration.blockchainKey);
                 
                 Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(drop));
-                Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(rb));
+                Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(reply));
             }
             catch (Exception e)
             {
